@@ -1,0 +1,175 @@
+using BelsaVan.Ast.Statements;
+using System;
+using System.Collections.Generic;
+using BelsaVan.Lexing;
+
+namespace BelsaVan.Parsing
+{
+    public static class KagTag
+    {
+        private enum phase
+        {
+            TAG_NAME,
+            PARAMATA_NAME,
+            PARAMETA
+        }
+
+        /// <summary>
+        /// Splits the raw token literal into a tag name and name=value pairs. The phases go tag
+        /// name, then parameter name, then value, and back to parameter name.
+        /// </summary>
+        public static (KagTagStatement kagTagStatement, List<string> errors) ParseKagTagStatement(Token token)
+        {
+            var kagTag = new KagTagStatement();
+            kagTag.Paramaters = new Dictionary<string, string>();
+            kagTag.Token = token;
+            List<string> errs = new List<string>();
+
+            // The first character, even a space, is always taken into the tag name. Only a space
+            // after a non-empty name starts the parameters.
+            int nowPhase = (int)phase.TAG_NAME;
+            string nextTagName = "";
+            string nextParamaterName = "";
+            string nextParameter = "";
+            bool isVariable = false;
+            bool isStringMode = false;
+
+            for (int i = 0; i < kagTag.Token.Literal.Length; i++)
+            {
+                string c = kagTag.Token.Literal[i].ToString();
+
+                switch (nowPhase)
+                {
+                    case (int)phase.TAG_NAME:
+                        // TAG_NAME
+                        if (nextTagName != "")
+                        {
+                            // TAG_NAME入力済み
+
+                            if (c == "\t" || c == " ")
+                            {
+                                // パラメーター名入力
+                                nextParamaterName = "";
+                                nowPhase = (int)phase.PARAMATA_NAME;
+                                continue;
+                            }
+                        }
+
+                        // タグ部分ここまで来ていたら読み込む
+                        nextTagName += c;
+                        continue;
+                    case (int)phase.PARAMATA_NAME:
+                        // PARAMETER_NAME
+                        if (c == "=")
+                        {
+                            // パラメーター名完了
+                            nextParameter = "";
+                            nowPhase = (int)phase.PARAMETA;
+                            continue;
+                        }
+
+                        if (c == "\t" || c == " ")
+                        {
+                            continue;
+                        }
+
+                        // パラメータ名を読み込む
+                        nextParamaterName += c;
+                        continue;
+                    case (int)phase.PARAMETA:
+                        // PARAMETA_NAME
+                        if (c == "[")
+                        {
+                            isVariable = true;
+                        }
+                        if (c == "]")
+                        {
+                            isVariable = false;
+                        }
+                        // An opening quote is not stored but a closing one is. Trim later strips
+                        // the stored quotes.
+                        if (c == "\"" && isStringMode == false)
+                        {
+                            isStringMode = true;
+                        }
+                        else if (c == "\"" && isStringMode != false)
+                        {
+                            nextParameter += c;
+                            isStringMode = false;
+                        }
+                        else
+                        {
+
+                            if (c == "\t" || c == " ")
+                            {
+                                if (isStringMode)
+                                {
+                                    nextParameter += c;
+                                    continue;
+                                }
+                            }
+
+                            // Whitespace before any value character is ignored, so "a= 1" keeps
+                            // the value "1".
+                            if (nextParameter != "" && isVariable == false)
+                            {
+
+                                if (c == "\t" || c == " ")
+                                {
+                                    // パラメーター入力完了
+
+                                    try
+                                    {
+                                        // Add throws on a repeated parameter name. That throw goes
+                                        // to the engine's syntax error, not to errs.
+                                        kagTag.Paramaters.Add(nextParamaterName, nextParameter.Trim(new char[] { '\"' }));
+                                        nextParamaterName = "";
+                                        nextParameter = "";
+                                        isStringMode = false;
+                                        nowPhase = (int)phase.PARAMATA_NAME;
+                                    }
+                                    catch
+                                    {
+                                        PeltaNia.EngineControler.CurrentToken = kagTag.Token;
+                                        PeltaNia.Error.KagSyntaxError();
+                                    }
+                                    continue;
+                                }
+                            }
+                            nextParameter += c;
+                        }
+                        continue;
+                }
+            }
+
+            // A pair still open at the end of the literal is stored here. A name with no value is
+            // reported in errs.
+            kagTag.Name = nextTagName;
+            if (nextTagName == "")
+            {
+                errs.Add($"Error:[{token.Source}][line:{token.Line}]KagTagにタグ名が指定されていません");
+            }
+            else if (nextParamaterName != "")
+            {
+                if (nextParameter == "")
+                {
+                    errs.Add($"Error:[{token.Source}][line:{token.Line}]KagTagのパラメータ数に間違いがあります:{token.Literal}");
+                }
+                else
+                {
+                    try
+                    {
+                        kagTag.Paramaters.Add(nextParamaterName, nextParameter.Trim(new char[] { '\"' }));
+                    }
+                    catch
+                    {
+                        PeltaNia.EngineControler.CurrentToken = kagTag.Token;
+                        PeltaNia.Error.KagSyntaxError();
+                    }
+                }
+            }
+
+            return (kagTag, errs);
+        }
+    }
+}

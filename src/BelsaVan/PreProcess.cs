@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using UnityEngine;
+using System.Text.RegularExpressions;
+using System.Text;
+
+namespace BelsaVan{
+    /// <summary>
+    /// Turns scenario text into script text: lines starting with a multi-byte character become
+    /// [SetMessage] tags, and the other lines pass through as script.
+    /// </summary>
+    public class PreProcess{
+        public static string Parse(string input){
+            // Splits only on '\n'. The '\r' of CRLF input is removed per line further down.
+            List<string> arrLines = new List<string>(input.Split( new char[]{ '\n' } ) );
+            string convertedScript = "";
+            bool isMessage = false;
+            string saveCn = "";
+            
+            foreach(string line in arrLines){
+                string convertedLine = line;
+                
+                // 行末の\r文字を削除
+                convertedLine = Regex.Replace(line, "\r", "");
+                
+                // 行コメントを削除
+                convertedLine = Regex.Replace(convertedLine, @"//.*$", "");
+                
+                // The test runs on the raw line, so the \r and comment removal above is thrown
+                // away for message lines, and a message keeps any "//" text.
+                if(CheckTowByte(line)){
+                    // lineに入っている"を\"にエスケープ処理
+                    convertedLine = Regex.Replace(line, "\"", "\\\"");
+                    
+                    // メッセージ用に書き換える
+                    if(isMessage){
+                        // A following message line continues the open message. It is joined with
+                        // an [r] tag, and one more newline is owed for when the message closes.
+                        convertedScript += "[r]"+convertedLine;
+                        // Counts the source lines the message used, so closing it emits the same
+                        // number of newlines and later lines keep their line count.
+                        saveCn += "\n";
+                    }else{
+                        
+                        // 「話者：メッセージ」の形式
+                        if(line.IndexOf("：") != -1){
+                            
+                            // Splits on the full-width colon. Only pc[0] and pc[1] are used, so
+                            // text after a second colon is dropped. The speaker and message parts
+                            // come from the raw line without quote escaping.
+                            List<string> pc = new List<string>(line.Split( new char[]{ '：' } ) );
+                            // No space or quote separates the speaker value from "message=". For
+                            // example, "A：hi" gives [SetMessage speaker=Amessage="hi.
+                            convertedScript += "[SetMessage speaker="+pc[0]+"message=\"" +pc[1];
+                            saveCn = "\n";
+                            isMessage = true;
+                            
+                        }else{
+                            convertedScript += "[SetMessage message=\""+convertedLine;
+                            saveCn = "\n";
+                            isMessage = true;
+                        }
+                    }
+                }else{
+                    
+                    // The first non-message line closes the open message string and tag, then adds
+                    // the owed newlines. A message still open at end of input is never closed.
+                    if(isMessage){
+                        convertedScript += "\"]"+saveCn;
+                        isMessage = false;
+                        saveCn = "";
+                    }
+                    
+                    // A leading * is doubled. For example, "*start" becomes "**start".
+                    convertedLine = Regex.Replace(convertedLine,@"^\*","**");
+                    // An @ line becomes a bracketed tag. For example, "@cm" becomes "[cm]".
+                    convertedLine = Regex.Replace(convertedLine,@"^@(.*)","[$1]");
+                    
+                    convertedScript += convertedLine+"\n";
+                }
+            }
+            
+            return convertedScript;
+        }
+        
+        //入力の文字が全角かどうかを判定します
+		static bool CheckTowByte(string s) {
+			//入力された文字列の長さを取得する
+			int len = s.Length;
+			
+			// An empty line counts as not multi-byte, so it ends any open message.
+			if(len > 0) {
+				string top_str = s.Substring(0, 1);
+				// Only the first character is checked. It counts as multi-byte when its UTF-8
+				// encoding takes more than one byte, so any non-ASCII start, including accented
+				// Latin, starts a message.
+				int asc = System.Text.Encoding.GetEncoding("utf-8").GetByteCount(top_str);
+				
+				if(asc == 1) {
+					return false; //半角
+				}
+				return true; //全角
+			}
+			return false;
+        }
+    }
+}
