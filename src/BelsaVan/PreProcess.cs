@@ -48,9 +48,8 @@ namespace BelsaVan{
                             // text after a second colon is dropped. The speaker and message parts
                             // come from the raw line without quote escaping.
                             List<string> pc = new List<string>(line.Split( new char[]{ '：' } ) );
-                            // No space or quote separates the speaker value from "message=". For
-                            // example, "A：hi" gives [SetMessage speaker=Amessage="hi.
-                            convertedScript += "[SetMessage speaker="+pc[0]+"message=\"" +pc[1];
+                            // For example, "A：hi" gives [SetMessage speaker=A message="hi.
+                            convertedScript += "[SetMessage speaker="+pc[0]+" message=\"" +pc[1];
                             saveCn = "\n";
                             isMessage = true;
                             

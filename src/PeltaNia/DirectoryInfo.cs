@@ -142,7 +142,7 @@ namespace PeltaNia
                         if (start)
                         {
                             //スラッシュ調整
-                            if (dir == "") dir = str;
+                            if (dir == "") dir = Path.GetFileNameWithoutExtension(str);
                             else if (str.IndexOf(".") != -1)
                             {
                                 // Any segment containing a dot loses its extension, so a folder

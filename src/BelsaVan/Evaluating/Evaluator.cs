@@ -400,6 +400,16 @@ namespace BelsaVan.Evaluating
                     // The builtin is looked up by the function's literal name and must have the
                     // signature (List<IObject>, Token) returning IObject.
                     return ((System.Func<List<IObject>, Token, IObject>)System.Delegate.CreateDelegate(typeof(System.Func<List<IObject>, Token, IObject>), BuiltinFunctions, BuiltinFunctions.GetType().GetMethod(e.Function.TokenLiteral()))).Invoke(args, e.Token);
+                //関数の定義
+                case FunctionLiteral e:
+                    return new FunctionObject() { Parameters = e.Parameters, Body = e.Body, Enviroment = enviroment };
+                //関数の呼び出し部分
+                case CallExpression e:
+                    IObject function = Eval(e.Function, enviroment);
+                    if (IsError(function)) return function;
+                    List<IObject> callArgs = EvalExpressions(e.Arguments, enviroment);
+                    if (IsError(callArgs.FirstOrDefault())) return callArgs.First();
+                    return ApplyFunction(function, callArgs, e.Token);
 
             }
             return null;

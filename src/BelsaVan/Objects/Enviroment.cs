@@ -16,14 +16,13 @@ namespace BelsaVan.Objects
 
     /// <summary>
     /// A name starting with "s." reads a system value with the prefix removed. Any other name reads
-    /// a flag. The Store and Outer fields are not used here. A name shorter than two characters
-    /// makes the index check throw.
+    /// a flag. The Store and Outer fields are not used here.
     /// </summary>
     public (IObject value, bool ok) Get(string name)
     {
       IObject returnValue;
       bool ok;
-      if(name[0] == 's' && name[1] == '.')
+      if(name.Length > 1 && name[0] == 's' && name[1] == '.')
       {
         (returnValue, ok) = PeltaNia.EngineControler.GetSystemValue(DelHeader(name));
       }else{
@@ -38,7 +37,7 @@ namespace BelsaVan.Objects
     /// </summary>
     public IObject Set(string name, IObject value)
     {
-      if(name[0] == 's' && name[1] == '.')
+      if(name.Length > 1 && name[0] == 's' && name[1] == '.')
       {
         PeltaNia.EngineControler.SetSystemValue(DelHeader(name),value);
       }else{

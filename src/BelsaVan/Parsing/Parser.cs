@@ -92,6 +92,31 @@ namespace BelsaVan.Parsing
       }
     }
 
+    // コンストラクタ
+    public Parser(Lexer lexer)
+    {
+      Lexer = lexer;
+      Errors = new List<string>();
+      Precedences = new Dictionary<TokenType, Precedence>()
+      {
+        { TokenType.ASSIGN, Precedence.ASSIGN },
+        { TokenType.EQ, Precedence.EQUALS },
+        { TokenType.NOT_EQ, Precedence.EQUALS },
+        { TokenType.LT, Precedence.LESSGREATER },
+        { TokenType.GT, Precedence.LESSGREATER },
+        { TokenType.PLUS, Precedence.SUM },
+        { TokenType.MINUS, Precedence.SUM },
+        { TokenType.ASTERISK, Precedence.PRODUCT },
+        { TokenType.SLASH, Precedence.PRODUCT },
+        { TokenType.LPAREN, Precedence.CALL }
+      };
+      RegisterPrefixParseFns();
+      RegisterInfixParseFns();
+      // CurrentTokenとNextTokenを読み込む
+      ReadToken();
+      ReadToken();
+    }
+
     //
     // 構文解析関数登録メソッド定義
     //
