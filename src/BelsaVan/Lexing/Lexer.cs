@@ -62,11 +62,11 @@ namespace BelsaVan.Lexing
                 case '"':
                     return new Token(TokenType.STRING, ReadString(), Source, line);
                 case '*':
-                    return Peek('*') ? new Token(TokenType.LABEL, "**", Source, line) : new Token(TokenType.ASTERISK, "*", Source, line);
+                    return ReadIf('*') ? new Token(TokenType.LABEL, "**", Source, line) : new Token(TokenType.ASTERISK, "*", Source, line);
                 case '=':
-                    return Peek('=') ? new Token(TokenType.EQ, "==", Source, line) : new Token(TokenType.ASSIGN, "=", Source, line);
+                    return ReadIf('=') ? new Token(TokenType.EQ, "==", Source, line) : new Token(TokenType.ASSIGN, "=", Source, line);
                 case '!':
-                    return Peek('=') ? new Token(TokenType.NOT_EQ, "!=", Source, line) : new Token(TokenType.BANG, "!", Source, line);
+                    return ReadIf('=') ? new Token(TokenType.NOT_EQ, "!=", Source, line) : new Token(TokenType.BANG, "!", Source, line);
             }
 
             if (char.IsLetter(c) || c == '_')
@@ -90,7 +90,7 @@ namespace BelsaVan.Lexing
         }
 
         // 次の文字がcなら読み進める
-        private bool Peek(char c)
+        private bool ReadIf(char c)
         {
             if (Position >= Input.Length || Input[Position] != c) return false;
             Read();
@@ -111,7 +111,7 @@ namespace BelsaVan.Lexing
         private string ReadString()
         {
             string text = ReadWhile(n => n != '"');
-            Peek('"');
+            ReadIf('"');
             return text;
         }
 
