@@ -69,9 +69,11 @@ namespace PeltaNia
         public void Start()
         {
             Core core = new Core(DebugWindow, MessageWindow);
-            Evaluator = new Evaluator(core, core.ScriptMethod, core.KagTagMethods);
-            if (Evaluator.LoadScript(DirectoryInfo.GetSEInfo(FirstScript)))
+            Evaluator evaluator = new Evaluator(core, core.ScriptMethod, core.KagTagMethods);
+            //ロードに失敗したスクリプトは実行しない
+            if (evaluator.LoadScript(DirectoryInfo.GetSEInfo(FirstScript)))
             {
+                Evaluator = evaluator;
                 Run();
             }
         }
@@ -79,7 +81,7 @@ namespace PeltaNia
         public void Update()
         {
             //クリックで次へ進む
-            if (Input.GetMouseButtonDown(0))
+            if (Evaluator != null && Input.GetMouseButtonDown(0))
             {
                 Run();
             }

@@ -156,5 +156,20 @@ namespace PeltaNia.Tests
             Assert.Contains("nothing", errors.ToString());
             Assert.Equal("つづき。", engine.MessageWindow.text);
         }
+
+        [Fact]
+        public void ScriptThatFailsToParseIsNotRunOnClick()
+        {
+            Scene.Assets(("Scenario/first.ks", "はじめ。\nlet = 5;\nlet x = (1 + ;"));
+            EngineControler engine = new GameObject().AddComponent<EngineControler>();
+            engine.DebugWindow = new Text();
+            engine.MessageWindow = new Text();
+            engine.Start();
+            Input.MouseButtonDown = 0;
+            engine.Update();
+            engine.Update();
+            Input.MouseButtonDown = -1;
+            Assert.Equal("", engine.MessageWindow.text);
+        }
     }
 }
