@@ -123,10 +123,7 @@ namespace PeltaNia.Tests
         [Fact]
         public void EngineShowsMessagesClickByClickAndFollowsGoto()
         {
-            Scene.Assets(("Scenario/first.ks", "はじめ。\n\nミナ：つぎ\nの行。\n@goto target=end\nとばす。\n*end\nおわり。"));
-            EngineControler engine = new GameObject().AddComponent<EngineControler>();
-            engine.DebugWindow = new GameObject().AddComponent<Text>();
-            engine.MessageWindow = new GameObject().AddComponent<Text>();
+            EngineControler engine = Scene.Engine("はじめ。\n\nミナ：つぎ\nの行。\n@goto target=end\nとばす。\n*end\nおわり。");
             engine.Start();
             Assert.Equal("はじめ。", engine.MessageWindow.text);
             Assert.Equal("first.ks\t1", engine.DebugWindow.text);
@@ -144,10 +141,7 @@ namespace PeltaNia.Tests
         [Fact]
         public void UnknownTagIsReportedAndTheScriptGoesOn()
         {
-            Scene.Assets(("Scenario/first.ks", "@nothing x=1\nつづき。"));
-            EngineControler engine = new GameObject().AddComponent<EngineControler>();
-            engine.DebugWindow = new Text();
-            engine.MessageWindow = new Text();
+            EngineControler engine = Scene.Engine("@nothing x=1\nつづき。");
             StringWriter errors = new StringWriter();
             TextWriter console = Console.Error;
             Console.SetError(errors);
@@ -160,10 +154,7 @@ namespace PeltaNia.Tests
         [Fact]
         public void ScriptThatFailsToParseIsNotRunOnClick()
         {
-            Scene.Assets(("Scenario/first.ks", "はじめ。\nlet = 5;\nlet x = (1 + ;"));
-            EngineControler engine = new GameObject().AddComponent<EngineControler>();
-            engine.DebugWindow = new Text();
-            engine.MessageWindow = new Text();
+            EngineControler engine = Scene.Engine("はじめ。\nlet = 5;\nlet x = (1 + ;");
             engine.Start();
             Input.MouseButtonDown = 0;
             engine.Update();

@@ -32,6 +32,18 @@ namespace PeltaNia.Tests
             return assets;
         }
 
+        /// <summary>
+        /// The scene's EngineControler with both windows, before Start, over a first.ks of the scenario.
+        /// </summary>
+        public static EngineControler Engine(string scenario)
+        {
+            Assets(("Scenario/first.ks", scenario));
+            EngineControler engine = new GameObject().AddComponent<EngineControler>();
+            engine.DebugWindow = new GameObject().AddComponent<Text>();
+            engine.MessageWindow = new GameObject().AddComponent<Text>();
+            return engine;
+        }
+
         public static Evaluator Load(string scenario, string label = null)
         {
             Assets(("Scenario/t.ks", scenario));
