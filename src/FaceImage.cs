@@ -53,7 +53,7 @@ public class FaceImage : MonoBehaviour {
 				StartTime = 0;
 			}else{
 				Face.color = new Color(1,1,1,0);
-				StartTime = Time.time;   //現在時刻の保持
+				StartTime = Time.time > 0 ? Time.time : float.Epsilon;   //現在時刻の保持(0は停止中の印なので避ける)
 			}
 			//ローカル変数から、クラス変数に変更
 			texture = Resources.Load<Texture2D>(path);   //画像の取得

@@ -25,11 +25,11 @@ namespace BelsaVan{
                 // 行コメントを削除
                 convertedLine = Regex.Replace(convertedLine, @"//.*$", "");
                 
-                // The test runs on the raw line, so the \r and comment removal above is thrown
-                // away for message lines, and a message keeps any "//" text.
+                // The test runs on the raw line. A message line is taken again from the raw line
+                // with only its \r removed, so a message keeps any "//" text.
                 if(CheckTowByte(line)){
                     // lineに入っている"を\"にエスケープ処理
-                    convertedLine = Regex.Replace(line, "\"", "\\\"");
+                    convertedLine = Regex.Replace(line.Replace("\r", ""), "\"", "\\\"");
                     
                     // メッセージ用に書き換える
                     if(isMessage){
@@ -44,10 +44,9 @@ namespace BelsaVan{
                         // 「話者：メッセージ」の形式
                         if(line.IndexOf("：") != -1){
                             
-                            // Splits on the full-width colon. Only pc[0] and pc[1] are used, so
-                            // text after a second colon is dropped. The speaker and message parts
-                            // come from the raw line without quote escaping.
-                            List<string> pc = new List<string>(line.Split( new char[]{ '：' } ) );
+                            // Splits on the first full-width colon only, so the message keeps any
+                            // later colon. Both parts come from the escaped line.
+                            List<string> pc = new List<string>(convertedLine.Split( new char[]{ '：' }, 2 ) );
                             // For example, "A：hi" gives [SetMessage speaker=A message="hi.
                             convertedScript += "[SetMessage speaker="+pc[0]+" message=\"" +pc[1];
                             saveCn = "\n";
@@ -62,7 +61,8 @@ namespace BelsaVan{
                 }else{
                     
                     // The first non-message line closes the open message string and tag, then adds
-                    // the owed newlines. A message still open at end of input is never closed.
+                    // the owed newlines. A message still open at end of input is closed after the
+                    // loop.
                     if(isMessage){
                         convertedScript += "\"]"+saveCn;
                         isMessage = false;
@@ -76,6 +76,10 @@ namespace BelsaVan{
                     
                     convertedScript += convertedLine+"\n";
                 }
+            }
+            
+            if(isMessage){
+                convertedScript += "\"]"+saveCn;
             }
             
             return convertedScript;

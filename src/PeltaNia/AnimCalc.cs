@@ -36,7 +36,7 @@ namespace PeltaNia
             else if (pos.Type == "%")
             {
                 Rect area;
-                if(go == null)
+                if(go != null)
                 {
                     area = go.GetComponent<SpriteRenderer>().sprite.rect;
                 }

@@ -26,6 +26,8 @@ namespace PeltaNia.Tests
         {
             string script = PreProcess.Parse("*start\n@cm\nlet a = 1; // note\nあいう\nえお\nlet b = 2;");
             Assert.Equal("**start\n[cm]\nlet a = 1; \n[SetMessage message=\"あいう[r]えお\"]\n\nlet b = 2;\n", script);
+            script = PreProcess.Parse("ミナ：「\"や\"：あ」\r\nえお\r");
+            Assert.Equal("[SetMessage speaker=ミナ message=\"「\\\"や\\\"：あ」[r]えお\"]\n\n", script);
         }
 
         [Fact]
@@ -88,7 +90,7 @@ namespace PeltaNia.Tests
         [Fact]
         public void ExpressionsComputeAndStoreFlags()
         {
-            IObject end = Scene.Run("let ra = 2 + 3 * 4;\nra = ra - 10 / 3;\nlet rs = \"x\" + ra;\n"
+            IObject end = Scene.Run("let ra = 2 + 3 * 4;\nra = ra - 10 / 3;\n(ra);\nlet rs = \"x\" + ra;\n"
                 + "let rc = ra < 20 == true;\nlet rn = !(ra > 20);\nlet rm = -ra;\nlet re = ra != 11;");
             Assert.IsType<Eof>(end);
             Assert.Equal(new[] { "11", "x11", "true", "true", "-11", "false" }, new[] { "ra", "rs", "rc", "rn", "rm", "re" }.Select(Scene.Flag));

@@ -66,7 +66,7 @@ namespace PeltaNia.Tests
         }
 
         [Fact]
-        public void PxPositionBecomesWorldPosition()
+        public void PxAndPercentPositionsBecomeWorldPositions()
         {
             Screen.width = 1280;
             Screen.height = 720;
@@ -78,6 +78,11 @@ namespace PeltaNia.Tests
             Assert.Equal(2f, world.x, 3);
             Assert.Equal(-1f, world.y, 3);
             Assert.Equal(3f, world.z);
+
+            go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(null, new Rect(0, 0, 960, 540), Vector2.zero);
+            world = AnimCalc.GetWorldPosition(new PositionValue(new Vector3(100, 50), "%"), go);
+            Assert.Equal(80f / 9, world.x, 3);
+            Assert.Equal(-2.5f, world.y, 3);
         }
 
         [Fact]

@@ -523,9 +523,9 @@ namespace BelsaVan.Evaluating
 
         public IObject EvalMinusPrefixOperatorExpression(IObject right, Enviroment enviroment, Token token)
         {
-            if (right.Type() != ObjectType.INTEGER_OBJ)
+            if (right?.Type() != ObjectType.INTEGER_OBJ)
             {
-                return new ErrorObject($"[{token.Source}][line:{token.Line}]未知の演算子: -{right.Type()}");
+                return new ErrorObject($"[{token.Source}][line:{token.Line}]未知の演算子: -{right?.Type()}");
             }
             int value = (right as IntegerObject).Value;
             return new IntegerObject(-value);
@@ -554,18 +554,18 @@ namespace BelsaVan.Evaluating
                 case "!=":
                     return ToBooleanObject(left != right);
             }
-            if (left.Type() != right.Type())
+            if (left?.Type() != right?.Type())
             {
-                return new ErrorObject($"[{token.Source}][line:{token.Line}]型のミスマッチ: {left.Type()} {op} {right.Type()}");
+                return new ErrorObject($"[{token.Source}][line:{token.Line}]型のミスマッチ: {left?.Type()} {op} {right?.Type()}");
             }
-            return new ErrorObject($"[{token.Source}][line:{token.Line}]未知の演算子: {left.Type()} {op} {right.Type()}");
+            return new ErrorObject($"[{token.Source}][line:{token.Line}]未知の演算子: {left?.Type()} {op} {right?.Type()}");
         }
 
         //stringを足すときはこちらに入る
         public IObject EvalStringInfixExpression(string op, IObject left, IObject right, Enviroment enviroment, Token token)
         {
-            StringObject left_String = new StringObject(left.Inspect());
-            StringObject right_String = new StringObject(right.Inspect());
+            StringObject left_String = new StringObject(left?.Inspect());
+            StringObject right_String = new StringObject(right?.Inspect());
 
             switch (op)
             {
@@ -594,9 +594,12 @@ namespace BelsaVan.Evaluating
                 case "*":
                     return new IntegerObject(leftValue * rightValue);
                 case "/":
-                    // Integer division truncates toward zero, 7 / 2 gives 3; a zero divisor throws
-                    // DivideByZeroException instead of producing an ErrorObject. Arithmetic wraps
-                    // on overflow.
+                    // Integer division truncates toward zero, 7 / 2 gives 3; a zero divisor gives an
+                    // ErrorObject. Arithmetic wraps on overflow.
+                    if (rightValue == 0)
+                    {
+                        return new ErrorObject($"[{CurrentToken.Source}][line:{CurrentToken.Line}]0で割ることはできません: {leftValue} / {rightValue}");
+                    }
                     return new IntegerObject(leftValue / rightValue);
                 case "<":
                     return ToBooleanObject(leftValue < rightValue);

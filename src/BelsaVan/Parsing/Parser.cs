@@ -273,8 +273,9 @@ namespace BelsaVan.Parsing
       IExpression leftExpression = prefix();
 
       // Pratt loop: the expression keeps binding to the right while the next operator binds
-      // tighter than the given precedence. A semicolon always stops it.
-      while (NextToken.Type != TokenType.SEMICOLON && precedence < NextPrecedence)
+      // tighter than the given precedence. A semicolon always stops it, also one that an
+      // assignment has already read.
+      while (CurrentToken.Type != TokenType.SEMICOLON && NextToken.Type != TokenType.SEMICOLON && precedence < NextPrecedence)
       {
         InfixParseFns.TryGetValue(NextToken.Type, out var infix);
         if (infix == null)
