@@ -10,8 +10,8 @@ namespace BelsaVan.Parsing
         private enum phase
         {
             TAG_NAME,
-            PARAMATA_NAME,
-            PARAMETA
+            PARAMETER_NAME,
+            PARAMETER_VALUE
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace BelsaVan.Parsing
 
             // The first character, even a space, is always taken into the tag name. Only a space
             // after a non-empty name starts the parameters.
-            int nowPhase = (int)phase.TAG_NAME;
+            phase nowPhase = phase.TAG_NAME;
             string nextTagName = "";
             string nextParamaterName = "";
             string nextParameter = "";
@@ -40,7 +40,7 @@ namespace BelsaVan.Parsing
 
                 switch (nowPhase)
                 {
-                    case (int)phase.TAG_NAME:
+                    case phase.TAG_NAME:
                         // TAG_NAME
                         if (nextTagName != "")
                         {
@@ -50,7 +50,7 @@ namespace BelsaVan.Parsing
                             {
                                 // パラメーター名入力
                                 nextParamaterName = "";
-                                nowPhase = (int)phase.PARAMATA_NAME;
+                                nowPhase = phase.PARAMETER_NAME;
                                 continue;
                             }
                         }
@@ -58,13 +58,13 @@ namespace BelsaVan.Parsing
                         // タグ部分ここまで来ていたら読み込む
                         nextTagName += c;
                         continue;
-                    case (int)phase.PARAMATA_NAME:
+                    case phase.PARAMETER_NAME:
                         // PARAMETER_NAME
                         if (c == "=")
                         {
                             // パラメーター名完了
                             nextParameter = "";
-                            nowPhase = (int)phase.PARAMETA;
+                            nowPhase = phase.PARAMETER_VALUE;
                             continue;
                         }
 
@@ -76,8 +76,8 @@ namespace BelsaVan.Parsing
                         // パラメータ名を読み込む
                         nextParamaterName += c;
                         continue;
-                    case (int)phase.PARAMETA:
-                        // PARAMETA_NAME
+                    case phase.PARAMETER_VALUE:
+                        // PARAMETER_VALUE
                         if (c == "[")
                         {
                             isVariable = true;
@@ -126,7 +126,7 @@ namespace BelsaVan.Parsing
                                         nextParamaterName = "";
                                         nextParameter = "";
                                         isStringMode = false;
-                                        nowPhase = (int)phase.PARAMATA_NAME;
+                                        nowPhase = phase.PARAMETER_NAME;
                                     }
                                     catch
                                     {
