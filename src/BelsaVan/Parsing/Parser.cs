@@ -42,7 +42,7 @@ namespace BelsaVan.Parsing
     public int Position { get; set; }
 
     // BuiltinMethod
-    private Builtins BuitinMethods;
+    private Builtins BuiltinMethods;
 
     // RootNode
     private Root RootNode { get; set; }
@@ -193,14 +193,12 @@ namespace BelsaVan.Parsing
     /// </summary>
     public Root ParseProgram(Builtins builtins, KagTags kag)
     {
-      BuitinMethods = builtins;
+      BuiltinMethods = builtins;
       RootNode = new Root();
       Kag = kag;
 
-      Root ret = RootNode;
-
-      ret.Statements = new List<IStatement>();
-      ret.Labels = new Dictionary<string, LabelStatement>();
+      RootNode.Statements = new List<IStatement>();
+      RootNode.Labels = new Dictionary<string, LabelStatement>();
 
       Position = 0;
       // Position counts only the statements added to Statements, so label positions index into
@@ -210,7 +208,7 @@ namespace BelsaVan.Parsing
         IStatement statement = ParseStatement();
         if (statement != null)
         {
-          ret.Statements.Add(statement);
+          RootNode.Statements.Add(statement);
           // Null statements, such as a failed let or label, are dropped and do not advance
           // Position.
           Position++;
@@ -218,7 +216,7 @@ namespace BelsaVan.Parsing
         ReadToken();
       }
 
-      return ret;
+      return RootNode;
     }
 
     /// <summary>
@@ -306,12 +304,11 @@ namespace BelsaVan.Parsing
     public IExpression ParseIntegerLiteral()
     {
       int val;
-      if ((int.TryParse(CurrentToken.Literal, out val)))
+      if (int.TryParse(CurrentToken.Literal, out val))
       {
         return new IntegerLiteral() { Token = CurrentToken, Value = val };
       }
-      var messange = $"[{CurrentToken.Source}][line:{CurrentToken.Line}]{CurrentToken.Literal} を integer に変換できません。";
-      Errors.Add(messange);
+      Errors.Add($"[{CurrentToken.Source}][line:{CurrentToken.Line}]{CurrentToken.Literal} を integer に変換できません。");
       return null;
     }
 
@@ -543,7 +540,7 @@ namespace BelsaVan.Parsing
     public IExpression ParseCallExpression(IExpression fn)
     {
       // 組み込み即呼び出し式の判定
-      if (BuitinMethods.GetType().GetMethod(fn.TokenLiteral()) != null)
+      if (BuiltinMethods.GetType().GetMethod(fn.TokenLiteral()) != null)
       {
         return new BuiltinCallExpression()
         {
@@ -760,9 +757,8 @@ namespace BelsaVan.Parsing
     public KagTagStatement ParseKagTagStatement()
     {
       // Tag errors are collected into the parser's own error list.
-      var tmp = KagTag.ParseKagTagStatement(CurrentToken);
-      KagTagStatement kagTag = tmp.kagTagStatement;
-      foreach(var err in tmp.errors){
+      (KagTagStatement kagTag, List<string> errors) = KagTag.ParseKagTagStatement(CurrentToken);
+      foreach(var err in errors){
         Errors.Add(err);
       }
       return kagTag;
@@ -787,16 +783,13 @@ namespace BelsaVan.Parsing
 
     private void AddNextTokenError(TokenType expected, TokenType actual)
     {
-      var meg = $"[{CurrentToken.Source}][line:{CurrentToken.Line}]{actual.ToString()} ではなく {expected.ToString()} が来なければなりません。";
-      Errors.Add(meg);
+      Errors.Add($"[{CurrentToken.Source}][line:{CurrentToken.Line}]{actual} ではなく {expected} が来なければなりません。");
     }
 
     // 前置要素の関数が定義されていないとき
     private void AddPrefixParseFnError(TokenType tokenType)
     {
-      var meg = $"[{CurrentToken.Source}][line:{CurrentToken.Line}]{tokenType} ({CurrentToken.Literal})に関連付けられた Prefix Parse Function が存在しません。";
-
-      Errors.Add(meg);
+      Errors.Add($"[{CurrentToken.Source}][line:{CurrentToken.Line}]{tokenType} ({CurrentToken.Literal})に関連付けられた Prefix Parse Function が存在しません。");
     }
 
   }
