@@ -169,17 +169,17 @@ namespace BelsaVan.Evaluating
             //スタックを初期化
             Core.Infomation.ScriptInfo.StatementStack = new List<List<IStatement>>();
             //現在のスクリプトインデックスの情報を取得する
-            int estim = Core.Infomation.ScriptInfo.Index;
+            int start = Core.Infomation.ScriptInfo.Index;
             //スクリプトの行数を取得（配列範囲外参照エラー防止）
             int lineCount = Core.Infomation.ScriptInfo.Root.Statements.Count;
 
             //スタックを積む範囲指定
-            int max = estim + 5 <= lineCount ? estim + 5 : lineCount;
+            int max = start + 5 <= lineCount ? start + 5 : lineCount;
 
             //測定開始地点から5行スタックする
-            for (int i = estim; i < max; i++)
+            for (int i = start; i < max; i++)
             {
-                // If Index is already past the end, max is below estim and nothing is stacked.
+                // If Index is already past the end, max is below start and nothing is stacked.
                 Core.AddStatement(Core.Infomation.ScriptInfo.Root.Statements[i]);
             }
         }
@@ -290,7 +290,7 @@ namespace BelsaVan.Evaluating
                     return new ReturnValue(result);
                 //変数定義、宣言
                 case LetStatement e:
-                    if ((e.Value) != null)
+                    if (e.Value != null)
                     {
                         IObject value = Eval(e.Value, enviroment);
                         if (IsError(value)) return value;
@@ -329,17 +329,17 @@ namespace BelsaVan.Evaluating
 
                 //代入式
                 case AssignExpression e:
-                    IObject ass = Eval(e.Value, enviroment);
-                    if (IsError(ass)) return ass;
+                    IObject assigned = Eval(e.Value, enviroment);
+                    if (IsError(assigned)) return assigned;
                     // Assignment needs an existing variable; only let creates one. The value is
                     // evaluated first, so its side effects happen even when the name is unknown.
                     if (!enviroment.Get(e.Name.TokenLiteral()).Item2){
                         Token t = e.Name.Token;
                         return new ErrorObject($"[{t.Source}][line:{t.Line}]代入する識別子が見つかりません。: {e.Name.TokenLiteral()}");
                     }
-                    enviroment.Set(e.Name.Value, ass);
+                    enviroment.Set(e.Name.Value, assigned);
 
-                    return ass;
+                    return assigned;
 
                 //パラメーターに記号をつけて代入する式(プレフィックス式)
                 case PrefixExpression e:
