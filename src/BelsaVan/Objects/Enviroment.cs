@@ -20,15 +20,12 @@ namespace BelsaVan.Objects
     /// </summary>
     public (IObject value, bool ok) Get(string name)
     {
-      IObject returnValue;
-      bool ok;
       if(name.Length > 1 && name[0] == 's' && name[1] == '.')
       {
-        (returnValue, ok) = PeltaNia.EngineControler.GetSystemValue(DelHeader(name));
+        return PeltaNia.EngineControler.GetSystemValue(DelHeader(name));
       }else{
-        (returnValue, ok) = PeltaNia.EngineControler.GetFlag(name);
+        return PeltaNia.EngineControler.GetFlag(name);
       }
-      return (returnValue, ok);
     }
 
     /// <summary>
