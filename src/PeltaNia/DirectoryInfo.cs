@@ -26,9 +26,8 @@ namespace PeltaNia
             {
                 if (_Files == null)
                 {
-                    Dictionary<string, SEFile> files = GetFiles();
-                    _Files = files;
-                    return files;
+                    _Files = GetFiles();
+                    return _Files;
                 }
                 else
                 {
@@ -66,8 +65,7 @@ namespace PeltaNia
             TextAsset asset = Resources.Load("Setting/Storage", typeof(TextAsset)) as TextAsset;
             if(asset == null)  Error.LoadFailure("Setting/Storage");
             // The asset text is the JSON form of the dictionary written by Utility.IO.ToJson.
-            Dictionary<string, SEFile> objects = (Dictionary<string, SEFile>)(Utility.IO.ToObject<Dictionary<string, SEFile>>(asset.text));
-            return objects;
+            return Utility.IO.ToObject<Dictionary<string, SEFile>>(asset.text);
         }
 
         /// <summary>
