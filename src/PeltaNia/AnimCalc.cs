@@ -63,12 +63,11 @@ namespace PeltaNia
 
 
         /// <summary>
-        /// Converts each key to world coordinates typed "px". ret is the same object as original,
-        /// so the keys passed in are changed in place.
+        /// Converts each key to world coordinates typed "px". The keys passed in are changed in
+        /// place, and original itself is returned.
         /// </summary>
         public static AnimKeyframes<PositionValue> PositonNormalize(AnimKeyframes<PositionValue> original, GameObject go)
         {
-            AnimKeyframes<PositionValue> ret = original;
             for (int i = 0; i < original.Keys.Count; i++)
             {
                 // Read before the value is replaced, because the new PositionValue is typed "px";
@@ -76,14 +75,14 @@ namespace PeltaNia
                 bool reset = original.Keys[i].Value.Type == "reset";
 
                 Vector3 pos = GetWorldPosition(original.Keys[i].Value, go);
-                ret.Keys[i].Value = new PositionValue(pos, "px");
+                original.Keys[i].Value = new PositionValue(pos, "px");
                 if (reset)
                 {
-                    ret.Keys[i].Value.Type = "reset";
+                    original.Keys[i].Value.Type = "reset";
                 }
              
             }
-            return ret;
+            return original;
         }
 
         /// <summary>
