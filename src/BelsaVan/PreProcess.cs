@@ -27,7 +27,7 @@ namespace BelsaVan{
                 
                 // The test runs on the raw line. A message line is taken again from the raw line
                 // with only its \r removed, so a message keeps any "//" text.
-                if(CheckTowByte(line)){
+                if(CheckTwoByte(line)){
                     // lineに入っている"を\"にエスケープ処理
                     convertedLine = Regex.Replace(line.Replace("\r", ""), "\"", "\\\"");
                     
@@ -86,7 +86,7 @@ namespace BelsaVan{
         }
         
         //入力の文字が全角かどうかを判定します
-		static bool CheckTowByte(string s) {
+		static bool CheckTwoByte(string s) {
 			//入力された文字列の長さを取得する
 			int len = s.Length;
 			
