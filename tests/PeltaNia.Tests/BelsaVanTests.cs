@@ -38,6 +38,8 @@ namespace PeltaNia.Tests
             Assert.Equal("SetMessage", tag.Name);
             Assert.Equal("ミナ", tag.Paramaters["speaker"]);
             Assert.Equal("こんにちは", tag.Paramaters["message"]);
+            Parse("ミナ：\"やあ\" と\" 言った\"\n", out root);
+            Assert.Equal("\"やあ\" と\" 言った\"", ((KagTagStatement)root.Statements[0]).Paramaters["message"]);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using BelsaVan.Ast.Statements;
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using BelsaVan.Lexing;
 
 namespace BelsaVan.Parsing
@@ -86,8 +87,15 @@ namespace BelsaVan.Parsing
                         {
                             isVariable = false;
                         }
-                        // An opening quote is not stored but a closing one is. Trim later strips
-                        // the stored quotes.
+                        // \" is kept as it is and neither opens nor closes the quoted part.
+                        if (c == "\\" && i + 1 < kagTag.Token.Literal.Length && kagTag.Token.Literal[i + 1] == '"')
+                        {
+                            nextParameter += "\\\"";
+                            i++;
+                            continue;
+                        }
+                        // An opening quote is not stored but a closing one is. Storing the value
+                        // drops that closing quote and turns each \" into a quote of the value.
                         if (c == "\"" && isStringMode == false)
                         {
                             isStringMode = true;
@@ -122,7 +130,7 @@ namespace BelsaVan.Parsing
                                     {
                                         // Add throws on a repeated parameter name. That throw goes
                                         // to the engine's syntax error, not to errs.
-                                        kagTag.Paramaters.Add(nextParamaterName, nextParameter.Trim(new char[] { '\"' }));
+                                        kagTag.Paramaters.Add(nextParamaterName, Regex.Replace(nextParameter, "(?<!\\\\)\"$", "").Replace("\\\"", "\""));
                                         nextParamaterName = "";
                                         nextParameter = "";
                                         isStringMode = false;
@@ -159,7 +167,7 @@ namespace BelsaVan.Parsing
                 {
                     try
                     {
-                        kagTag.Paramaters.Add(nextParamaterName, nextParameter.Trim(new char[] { '\"' }));
+                        kagTag.Paramaters.Add(nextParamaterName, Regex.Replace(nextParameter, "(?<!\\\\)\"$", "").Replace("\\\"", "\""));
                     }
                     catch
                     {
