@@ -333,7 +333,7 @@ namespace BelsaVan.Evaluating
                     if (IsError(assigned)) return assigned;
                     // Assignment needs an existing variable; only let creates one. The value is
                     // evaluated first, so its side effects happen even when the name is unknown.
-                    if (!enviroment.Get(e.Name.TokenLiteral()).Item2){
+                    if (!enviroment.Get(e.Name.TokenLiteral()).ok){
                         Token t = e.Name.Token;
                         return new ErrorObject($"[{t.Source}][line:{t.Line}]代入する識別子が見つかりません。: {e.Name.TokenLiteral()}");
                     }
@@ -366,15 +366,15 @@ namespace BelsaVan.Evaluating
 
                 //stage のifとは違う文法のif if(条件){...}else{...}
                 case IfExpression e:
-                    IObject result2 = EvalIfExpression(e, enviroment);
+                    result = EvalIfExpression(e, enviroment);
                     // EvalIfExpression returns true or Null rather than a BlockStatement, so the
                     // chosen branch reaches the stack through UpNest inside EvalBlockStatement.
-                    if (result2 is BlockStatement)
+                    if (result is BlockStatement)
                     {
                         //ifの場合はその文の（今は参照を借りてるだけ）をスタックに積む
-                        Core.AddStatement(((BlockStatement)result2).Statements);
+                        Core.AddStatement(((BlockStatement)result).Statements);
                     }
-                    return result2;
+                    return result;
                 //整数
                 case IntegerLiteral e:
                     return new IntegerObject(e.Value);
@@ -564,17 +564,17 @@ namespace BelsaVan.Evaluating
         //stringを足すときはこちらに入る
         public IObject EvalStringInfixExpression(string op, IObject left, IObject right, Enviroment enviroment, Token token)
         {
-            StringObject left_String = new StringObject(left?.Inspect());
-            StringObject right_String = new StringObject(right?.Inspect());
+            StringObject leftString = new StringObject(left?.Inspect());
+            StringObject rightString = new StringObject(right?.Inspect());
 
             switch (op)
             {
                 case "==":
-                    return ToBooleanObject(left_String.Value == right_String.Value);
+                    return ToBooleanObject(leftString.Value == rightString.Value);
                 case "!=":
-                    return ToBooleanObject(left_String.Value != right_String.Value);
+                    return ToBooleanObject(leftString.Value != rightString.Value);
                 case "+":
-                    return new StringObject(left_String.Value + right_String.Value);
+                    return new StringObject(leftString.Value + rightString.Value);
                 default:
                     return new ErrorObject($"[{token.Source}][line:{token.Line}]文字列演算は+以外使用できません: {op}");
             }
