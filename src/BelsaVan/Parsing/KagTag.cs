@@ -96,11 +96,11 @@ namespace BelsaVan.Parsing
                         }
                         // An opening quote is not stored but a closing one is. Storing the value
                         // drops that closing quote and turns each \" into a quote of the value.
-                        if (c == "\"" && isStringMode == false)
+                        if (c == "\"" && !isStringMode)
                         {
                             isStringMode = true;
                         }
-                        else if (c == "\"" && isStringMode != false)
+                        else if (c == "\"" && isStringMode)
                         {
                             nextParameter += c;
                             isStringMode = false;
@@ -119,7 +119,7 @@ namespace BelsaVan.Parsing
 
                             // Whitespace before any value character is ignored, so "a= 1" keeps
                             // the value "1".
-                            if (nextParameter != "" && isVariable == false)
+                            if (nextParameter != "" && !isVariable)
                             {
 
                                 if (c == "\t" || c == " ")
