@@ -10,14 +10,13 @@ namespace BelsaVan{
     /// </summary>
     public class PreProcess{
         public static string Parse(string input){
-            // Splits only on '\n'. The '\r' of CRLF input is removed per line further down.
-            List<string> arrLines = new List<string>(input.Split( new char[]{ '\n' } ) );
             string convertedScript = "";
             bool isMessage = false;
-            string saveCn = "";
+            string owedNewlines = "";
             
-            foreach(string line in arrLines){
-                string convertedLine = line;
+            // Splits only on '\n'. The '\r' of CRLF input is removed per line further down.
+            foreach(string line in input.Split( new char[]{ '\n' } )){
+                string convertedLine;
                 
                 // 行末の\r文字を削除
                 convertedLine = Regex.Replace(line, "\r", "");
@@ -38,7 +37,7 @@ namespace BelsaVan{
                         convertedScript += "[r]"+convertedLine;
                         // Counts the source lines the message used, so closing it emits the same
                         // number of newlines and later lines keep their line count.
-                        saveCn += "\n";
+                        owedNewlines += "\n";
                     }else{
                         
                         // 「話者：メッセージ」の形式
@@ -46,15 +45,15 @@ namespace BelsaVan{
                             
                             // Splits on the first full-width colon only, so the message keeps any
                             // later colon. Both parts come from the escaped line.
-                            List<string> pc = new List<string>(convertedLine.Split( new char[]{ '：' }, 2 ) );
+                            string[] speakerAndMessage = convertedLine.Split( new char[]{ '：' }, 2 );
                             // For example, "A：hi" gives [SetMessage speaker=A message="hi.
-                            convertedScript += "[SetMessage speaker="+pc[0]+" message=\"" +pc[1];
-                            saveCn = "\n";
+                            convertedScript += "[SetMessage speaker="+speakerAndMessage[0]+" message=\"" +speakerAndMessage[1];
+                            owedNewlines = "\n";
                             isMessage = true;
                             
                         }else{
                             convertedScript += "[SetMessage message=\""+convertedLine;
-                            saveCn = "\n";
+                            owedNewlines = "\n";
                             isMessage = true;
                         }
                     }
@@ -64,9 +63,9 @@ namespace BelsaVan{
                     // the owed newlines. A message still open at end of input is closed after the
                     // loop.
                     if(isMessage){
-                        convertedScript += "\"]"+saveCn;
+                        convertedScript += "\"]"+owedNewlines;
                         isMessage = false;
-                        saveCn = "";
+                        owedNewlines = "";
                     }
                     
                     // A leading * is doubled. For example, "*start" becomes "**start".
@@ -79,7 +78,7 @@ namespace BelsaVan{
             }
             
             if(isMessage){
-                convertedScript += "\"]"+saveCn;
+                convertedScript += "\"]"+owedNewlines;
             }
             
             return convertedScript;
@@ -92,13 +91,13 @@ namespace BelsaVan{
 			
 			// An empty line counts as not multi-byte, so it ends any open message.
 			if(len > 0) {
-				string top_str = s.Substring(0, 1);
+				string firstChar = s.Substring(0, 1);
 				// Only the first character is checked. It counts as multi-byte when its UTF-8
 				// encoding takes more than one byte, so any non-ASCII start, including accented
 				// Latin, starts a message.
-				int asc = System.Text.Encoding.GetEncoding("utf-8").GetByteCount(top_str);
+				int byteCount = System.Text.Encoding.GetEncoding("utf-8").GetByteCount(firstChar);
 				
-				if(asc == 1) {
+				if(byteCount == 1) {
 					return false; //半角
 				}
 				return true; //全角
