@@ -15,7 +15,7 @@ namespace PeltaNia
             Vector3 ret = new Vector3();
 
             Vector3 currentPos = go.transform.position;
-            var world_scale = go.transform.localScale;
+            var worldScale = go.transform.localScale;
             // Falls back to Camera.main when the engine camera has not been set.
             Camera cameraObj = EngineControler.EngineCamera == null ? Camera.main : EngineControler.EngineCamera.Camera;
             //カメラでの左端、下端を割り出してオフセットにする
@@ -30,7 +30,7 @@ namespace PeltaNia
 
                 //オフセットした位置に
                 ret.x += offset.x;
-                ret.y = -(ret.y + (offset.y));
+                ret.y = -(ret.y + offset.y);
                 ret.z = 0;
             }
             else if (pos.Type == "%")
@@ -45,8 +45,8 @@ namespace PeltaNia
                     area = new Rect(0, 0, Screen.width, Screen.height);
                 }
                 Vector3 screen = cameraObj.ScreenToWorldPoint(new Vector3(area.width, area.height, 0));
-                screen.x = screen.x * 2 * world_scale.x;
-                screen.y = screen.y * 2 * world_scale.y;
+                screen.x = screen.x * 2 * worldScale.x;
+                screen.y = screen.y * 2 * worldScale.y;
 
                 //割合計算
                 ret = new Vector3(screen.x * pos.Location.x / 100, screen.y * pos.Location.y / 100);
@@ -156,8 +156,7 @@ namespace PeltaNia
                         anim.Keys[anim.Index].Value.Location.z,
                         anim.Progress);
             // The z that was interpolated is dropped; z is fixed at 0.
-            Vector3 vec = new Vector3(x, y, 0);
-            return new PositionValue(vec, anim.Keys[anim.Index].Value.Type);
+            return new PositionValue(new Vector3(x, y, 0), anim.Keys[anim.Index].Value.Type);
         }
 
         public static Color Eval(AnimKeyframes<Color32> anim)
