@@ -130,12 +130,12 @@ namespace PeltaNia
 
 
                     //パスを/で分割
-                    List<string> sp = new List<string>(path.Split('/', '\\'));
+                    string[] segments = path.Split('/', '\\');
                     // SubPath is the path below "Resources" with the file's extension removed,
                     // e.g. ".../Resources/Image/bg.png" gives "Image/bg".
                     string dir = "";
                     bool start = false;
-                    foreach (string str in sp)
+                    foreach (string str in segments)
                     {
                         if (start)
                         {
@@ -197,8 +197,8 @@ namespace PeltaNia
             // A "|"-separated list counts as present only if every name in it is in the index.
             if (filename.IndexOf("|") != -1)
             {
-                 List<string> filenames = new List<string>(filename.Split('|'));
-                for (int i = 0; i < filenames.Count; i++)
+                 string[] filenames = filename.Split('|');
+                for (int i = 0; i < filenames.Length; i++)
                 {
                     if (!Files.ContainsKey(filenames[i])) return false;
                 }
@@ -215,14 +215,14 @@ namespace PeltaNia
         /// ファイル名とタイプからファイルの存在を確認
         /// </summary>
         /// <param name="filename"></param>
-        /// <param name="_type"></param>
+        /// <param name="type"></param>
         /// <returns></returns>
-        public static bool IsFile(string filename, FileType _type)
+        public static bool IsFile(string filename, FileType type)
         {
             // True only when the name exists and its type matches.
             if (Files.ContainsKey(filename))
             {
-                if (Files[filename].Type == _type) return true;
+                if (Files[filename].Type == type) return true;
             }
             return false;
         }
@@ -244,8 +244,7 @@ namespace PeltaNia
             {
                 return Files[filename];
             }
-            SEFile _sefile = new SEFile();
-            return _sefile;
+            return new SEFile();
         }
 
         /// <summary>
@@ -260,8 +259,7 @@ namespace PeltaNia
             {
                 return Files[filename];
             }
-            SEFile _sefile = new SEFile();
-            return _sefile;
+            return new SEFile();
         }
 
     }
