@@ -8,7 +8,7 @@ namespace BelsaVan.Parsing
 {
     public static class KagTag
     {
-        private enum phase
+        private enum Phase
         {
             TAG_NAME,
             PARAMETER_NAME,
@@ -28,7 +28,7 @@ namespace BelsaVan.Parsing
 
             // The first character, even a space, is always taken into the tag name. Only a space
             // after a non-empty name starts the parameters.
-            phase nowPhase = phase.TAG_NAME;
+            Phase nowPhase = Phase.TAG_NAME;
             string nextTagName = "";
             string nextParamaterName = "";
             string nextParameter = "";
@@ -41,7 +41,7 @@ namespace BelsaVan.Parsing
 
                 switch (nowPhase)
                 {
-                    case phase.TAG_NAME:
+                    case Phase.TAG_NAME:
                         // TAG_NAME
                         if (nextTagName != "")
                         {
@@ -51,7 +51,7 @@ namespace BelsaVan.Parsing
                             {
                                 // パラメーター名入力
                                 nextParamaterName = "";
-                                nowPhase = phase.PARAMETER_NAME;
+                                nowPhase = Phase.PARAMETER_NAME;
                                 continue;
                             }
                         }
@@ -59,13 +59,13 @@ namespace BelsaVan.Parsing
                         // タグ部分ここまで来ていたら読み込む
                         nextTagName += c;
                         continue;
-                    case phase.PARAMETER_NAME:
+                    case Phase.PARAMETER_NAME:
                         // PARAMETER_NAME
                         if (c == "=")
                         {
                             // パラメーター名完了
                             nextParameter = "";
-                            nowPhase = phase.PARAMETER_VALUE;
+                            nowPhase = Phase.PARAMETER_VALUE;
                             continue;
                         }
 
@@ -77,7 +77,7 @@ namespace BelsaVan.Parsing
                         // パラメータ名を読み込む
                         nextParamaterName += c;
                         continue;
-                    case phase.PARAMETER_VALUE:
+                    case Phase.PARAMETER_VALUE:
                         // PARAMETER_VALUE
                         if (c == "[")
                         {
@@ -134,7 +134,7 @@ namespace BelsaVan.Parsing
                                         nextParamaterName = "";
                                         nextParameter = "";
                                         isStringMode = false;
-                                        nowPhase = phase.PARAMETER_NAME;
+                                        nowPhase = Phase.PARAMETER_NAME;
                                     }
                                     catch
                                     {
