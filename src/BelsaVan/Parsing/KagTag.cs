@@ -130,7 +130,7 @@ namespace BelsaVan.Parsing
                                     {
                                         // Add throws on a repeated parameter name. That throw goes
                                         // to the engine's syntax error, not to errs.
-                                        kagTag.Paramaters.Add(nextParamaterName, Regex.Replace(nextParameter, "(?<!\\\\)\"$", "").Replace("\\\"", "\""));
+                                        kagTag.Paramaters.Add(nextParamaterName, Unquote(nextParameter));
                                         nextParamaterName = "";
                                         nextParameter = "";
                                         isStringMode = false;
@@ -167,7 +167,7 @@ namespace BelsaVan.Parsing
                 {
                     try
                     {
-                        kagTag.Paramaters.Add(nextParamaterName, Regex.Replace(nextParameter, "(?<!\\\\)\"$", "").Replace("\\\"", "\""));
+                        kagTag.Paramaters.Add(nextParamaterName, Unquote(nextParameter));
                     }
                     catch
                     {
@@ -178,6 +178,15 @@ namespace BelsaVan.Parsing
             }
 
             return (kagTag, errs);
+        }
+
+        /// <summary>
+        /// Drops the closing quote that the value phase stored, and turns each \" into a quote of
+        /// the value.
+        /// </summary>
+        private static string Unquote(string value)
+        {
+            return Regex.Replace(value, "(?<!\\\\)\"$", "").Replace("\\\"", "\"");
         }
     }
 }
