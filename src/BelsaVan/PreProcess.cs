@@ -16,10 +16,8 @@ namespace BelsaVan{
             
             // Splits only on '\n'. The '\r' of CRLF input is removed per line further down.
             foreach(string line in input.Split( new char[]{ '\n' } )){
-                string convertedLine;
-                
                 // 行末の\r文字を削除
-                convertedLine = Regex.Replace(line, "\r", "");
+                string convertedLine = Regex.Replace(line, "\r", "");
                 
                 // 行コメントを削除
                 convertedLine = Regex.Replace(convertedLine, @"//.*$", "");
